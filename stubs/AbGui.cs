@@ -28,13 +28,12 @@ namespace AbGui.View.TipScreen
 	public class TipScreenParameter
 	{
 		public string Text { get; set; }
-		public string Url { get; set; }
 	}
 
 	public class TipScreenWindow : TextWindow
 	{
 		public TipScreenWindow(AppInformation appInformation, TipScreenParameter parameter)
-			: base(appInformation, parameter.Text + "\n\n" + parameter.Url)
+			: base(appInformation, parameter.Text)
 		{
 		}
 	}
