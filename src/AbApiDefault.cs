@@ -92,10 +92,10 @@ namespace MinoDor
 		/// <exception cref="ArgumentNullException"></exception>
 		public static AbApiRequestSettings DefaultRequestSettings(AppInformation appInformation, SerializableDictionary<string, DateTime> installationDates, string userId, string userEmail, string selectedLanguage, Dictionary<string, float> supportedLanguages, bool sendAnalyticsWithoutTimeRestrictions = false)
 		{
-			// RetrieveUpdateInstallDate returns DateTime.MinValue, not null, when the dictionary
-			// is null or empty. On this path the inner builder's fallback to the current time is
-			// therefore never reached.
-			return new AbApiRequestSettings(DefaultRequestSettings(appInformation, selectedLanguage, supportedLanguages, RetrieveUpdateInstallDate(installationDates)), userId, userEmail);
+			// RetrieveUpdateInstallDate returns DateTime.MinValue when the dictionary is null or
+			// empty. That is passed on as null, so the inner builder falls back to the current time.
+			DateTime installDate = RetrieveUpdateInstallDate(installationDates);
+			return new AbApiRequestSettings(DefaultRequestSettings(appInformation, selectedLanguage, supportedLanguages, installDate == DateTime.MinValue ? (DateTime?)null : installDate), userId, userEmail);
 		}
 
 		/// <summary>

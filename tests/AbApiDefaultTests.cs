@@ -48,6 +48,7 @@ namespace MinoDor.Tests
 			Assert.Equal("3", pairs["installtimespan"]);
 			Assert.Equal("user", settings.UserId);
 			Assert.Equal("a@b.c", settings.Email);
+			Assert.Equal("0", AbApiDefault.DefaultRequestSettings(CreateAppInformation(), null, "user", "a@b.c", "English", Languages).RequestSettings["installtimespan"]);
 		}
 
 		[Fact]
