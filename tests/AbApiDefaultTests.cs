@@ -1,5 +1,5 @@
 /*
- * Tests of jobs 1 and 2: the product-info request pairs, their validation, and a call against a
+ * Tests of the product-info request pairs, their validation, and a call against a
  * local HttpListener whose answer runs the default handlers.
  */
 using System;

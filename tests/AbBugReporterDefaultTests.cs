@@ -1,5 +1,5 @@
 /*
- * Test of job 3: the default exception handler hands unhandled exceptions to the bug reporter and
+ * Tests that the default exception handler hands unhandled exceptions to the bug reporter and
  * only logs first-chance ones.
  */
 using System;
