@@ -4,7 +4,6 @@
  */
 namespace MinoDor.View.Controls.Settings
 {
-	using System.CodeDom.Compiler;
 	using System.Windows;
 	using System.Windows.Controls;
 

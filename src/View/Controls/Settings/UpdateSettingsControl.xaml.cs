@@ -2,7 +2,6 @@
  * Code-behind for a settings control whose markup holds one named TextBlock; the constructor only
  * loads that markup.
  */
-using System.CodeDom.Compiler;
 using System.Windows;
 using System.Windows.Controls;
 
