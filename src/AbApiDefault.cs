@@ -74,7 +74,7 @@ namespace MinoDor
 				{ ApiEventHandler.MaintenanceModeDetected     , new DefaultMaintenanceModeDetectedHandler() },
 				{ ApiEventHandler.PromotionsDetected          , new DefaultPromotionsHandler() },
 				{ ApiEventHandler.TextMessageUpdate           , new DefaultTextMessageHandler() },
-				{ ApiEventHandler.DebugInfoDetected            , new DefaultDebugInfoHandler() }
+				{ ApiEventHandler.DebugInfoDetected           , new DefaultDebugInfoHandler() }
 			};
 		}
 
@@ -183,7 +183,7 @@ namespace MinoDor
 		/// </summary>
 		private static string GenerateSupportedLanguageString(Dictionary<string, float> languages)
 		{
-			string result                = string.Empty;
+			string result               = string.Empty;
 			bool   languageIsFirstEntry = true;
 			foreach (KeyValuePair<string, float> language in languages)
 			{

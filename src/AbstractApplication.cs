@@ -245,7 +245,7 @@ namespace MinoDor
 				{
 					var result = MonitorHelper.GetCenteredAppRectInMonitor(primaryMonitor, mainWindowWidth, mainWindowHeight);
 					if (result != null)
-                    {
+					{
 						window.Left   = result.Value.Left;
 						window.Top    = result.Value.Top;
 						window.Width  = result.Value.Width;
@@ -393,7 +393,7 @@ namespace MinoDor
 
 		protected virtual void ShowTrialRunningScreen()
 		{
-			var parameter     = GetTrialScreenParameter();
+			var parameter   = GetTrialScreenParameter();
 			var trialScreen = new TrialRunningScreenWindow(AppInformation, parameter);
 			trialScreen.Owner = this.MainWindow;
 			trialScreen.ShowDialog();
@@ -452,7 +452,7 @@ namespace MinoDor
 
 		protected virtual BaseSettings InitializeSettings(AppInformation appInformation)
 		{
-			string path    = ApplicationHelper.GetApplicationJsonSettingsPath(appInformation);
+			string path = ApplicationHelper.GetApplicationJsonSettingsPath(appInformation);
 			BaseSettings result = null;
 			// A missing settings file yields default settings; the file is first written when
 			// StoreWindowSizeAndPosition saves the bounds.
